@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Gvr.Internal;
+
+
+
+/// <summary>
+/// Gaze callbacks for the Google VR reticle: entering, leaving and activating an object.
+/// </summary>
+public interface IGvrGazeResponder
+{
+    void OnGazeEnter();
+
+    void OnGazeExit();
+
+    void OnGazeTrigger();
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Gvr.Internal;
+
+/// <summary>
+/// Event-system handler called while the Google VR pointer hovers over an object.
+/// </summary>
+public interface IGvrPointerHoverHandler : IEventSystemHandler
+{
+    void OnGvrPointerHover(PointerEventData eventData);
+}

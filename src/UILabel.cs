@@ -1,0 +1,162 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Label attached to a scene marker; it shows itself while the marker is visible and hides while a
+/// hotspot is open.
+/// </summary>
+public class UILabel : UISignal
+{
+    // References
+    public Text payload;
+    private Vector3 target;
+
+    // State
+    private bool isShown;
+    private bool isBlocked;
+    private float timeShown;
+
+    // Update is called once per frame
+    private void Update()
+    {
+        if (isShown)
+        {
+            // Hide is a no-op on the first shown frame because timeShown is still 0, so it takes
+            // effect from the next frame.
+            if (!isVisible || isBlocked)
+            {
+                Hide();
+            }
+
+            timeShown += Time.deltaTime;
+
+            Vector3 view = cam.transform.forward;
+            Vector3 origin = cam.transform.position;
+
+            Ray axis = new Ray(origin, view);
+            // Projects the marker onto the camera's forward axis; dif then points from the marker
+            // toward that axis.
+            Vector3 intersection = axis.origin + axis.direction * Vector3.Dot(axis.direction, (marker.transform.position - axis.origin));
+
+            Vector3 dif = intersection - marker.transform.position;
+            // Offset grows with distance from the axis and saturates at 4 units, e.g. 2 units away
+            // gives shift 0.5.
+            float shift = Mathf.Clamp01(dif.magnitude / 4.0f);
+
+            // Pushes the label toward the screen centre by shift × positionWeight and away from
+            // colliding signals by a tenth of collisionVector.
+            Vector3 screenPoint = cam.WorldToScreenPoint(marker.transform.position + dif.normalized * shift * positionWeight - collisionVector * 0.1f);
+            // Reprojected to depth 100 so every label sits at the same distance from the camera.
+            target = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 100));
+
+            panel.transform.position = Vector3.Lerp(panel.transform.position, target, Time.deltaTime * 2.0f);
+
+            UpdateLine();
+        }
+        else
+        {
+            if (isVisible && !isBlocked)
+            {
+                Show();
+            }
+
+            timeShown = 0.0f;
+        }
+    }
+
+    public void Setup(Transform parent)
+    {
+        // Set title
+        payload.text = titleText;
+
+        // Assign parent
+        this.parent = parent;
+    }
+
+    private void UpdateLine()
+    { 
+        // Update line
+        Vector3 from = marker.transform.position;
+        Vector3 to = panel.transform.position;
+
+        line.SetPosition(0, from);
+        line.SetPosition(1, to);
+    }
+
+    public override void Show()
+    {
+        if (!isShown)
+        {
+            // Set panel position closer to the camera
+            Vector3 screenPoint = cam.WorldToScreenPoint(marker.transform.position);
+            target = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 100.0f));
+            panel.transform.position = target;
+
+            // Enable UI panel
+            panel.SetActive(true);
+
+            // Trigger open event
+            if (anim)
+            {
+                anim.SetBool("Open", true);
+            }
+
+            // Enable marker light
+            marker.SetActive(true);
+
+            // Update line
+            UpdateLine();
+            line.enabled = true;
+
+            isShown = true;
+
+            // Sound
+            if (audioSource != null)
+            {
+                audioSource.Play();
+            }
+
+            // Trigger screen dimming
+            EventManager.TriggerEvent("label", "show", 1);
+        }
+    }
+
+    public override void Hide()
+    {
+        if (isShown && timeShown > 0.0f)
+        {
+            // Trigger close event
+            if (anim)
+            {
+                anim.SetBool("Open", false);
+            }
+
+            // Disable marker light
+            marker.SetActive(false);
+
+            // Dissable line
+            line.enabled = false;
+
+            isShown = false;
+
+            // Trigger screen recovery
+            EventManager.TriggerEvent("label", "hide", 1);
+        }
+
+    }
+
+    /// <summary>
+    /// Reacts to "hotspot" events only: "show" blocks the label, "hide" frees it; val is ignored.
+    /// </summary>
+    public override void HandleHotspotEvent(string name, int val)
+    {
+        if (name.Equals("show"))
+        {
+            isBlocked = true;
+        }
+        else if (name.Equals("hide"))
+        {
+            isBlocked = false;
+        }
+    }
+}
