@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
-using Google.ProtocolBuffers;
 using Fabric.Answers;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
@@ -37,7 +36,7 @@ public class AnalyticsController : Singleton<AnalyticsController> {
         }
 	}
 
-    public static void LogEvent(string category, string action, string label, int val, string name = "") {
+    public static void LogEvent(string category, string action, string label, int val = 1, string name = "") {
         if (trackingGoogleAnalytics && GATracker) {
             GATracker.LogEvent(category, action, label, val);
         }

@@ -52,11 +52,17 @@ public class CameraController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The volume's tag names the event and its name the element: entering an "area" volume
+    /// "switch" raises "switch-inside" with 1, leaving it "switch-outside" with 0.
+    /// </summary>
     void OnTriggerEnter(Collider other)
     {
+        EventManager.TriggerEvent(other.tag, other.name + "-inside", 1);
     }
 
     void OnTriggerExit(Collider other)
     {
+        EventManager.TriggerEvent(other.tag, other.name + "-outside", 0);
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Gvr.Internal;
 
 /// <summary>
 /// Event-system handler called while the Google VR pointer hovers over an object.

@@ -30,7 +30,7 @@ public class HotspotParser : GoogleDriveJSONParser
 		dict.Add("ImageEN", "gsx$imageen");
 		dict.Add("ImageES", "gsx$imagees");
         dict.Add("UrlEN", "gsx$urlen");
-        dict.Add("UrlES", "gsx$urlen");
+        dict.Add("UrlES", "gsx$urles");
 
 		initialized = true;
 	}

@@ -918,7 +918,7 @@ public class SceneController : MonoBehaviour
         }
 
         // Any other projection type keeps the previous currentMap.
-        if(location.GetProjectionType() == Location.ProjectionType.axial)
+        if(location.GetProjectionType() == Location.ProjectionType.front)
         {
             currentMap = frontTexture;            
         }

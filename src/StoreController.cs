@@ -216,7 +216,7 @@ public class StoreController : MonoBehaviour, IStoreListener
         ProductItem item = ContentManager.GetProduct(product.definition.id);
         if (item != null) {
             // Checkout is always logged in "EUR", whatever currency the store uses.
-            AnalyticsController.LogCheckout(item.GetPrice(), "EUR", item.GetProductType().ToString(), item.GetName("en"), 1);
+            AnalyticsController.LogCheckout(item.GetPrice(), "EUR", item.GetName("en"), item.GetProductType().ToString(), 1);
         }
 
         m_PurchaseInProgress = true;

@@ -41,7 +41,7 @@ public class UIController : Singleton<UIController> {
 	public static double sceneProgress = 0;
 
 	/* Private variables */
-	private UIMenuContent uiMenu;
+	private UIView uiMenu;
 	private static CountDown timer;
 	private StoreController storeController;
 	private const string PLAYER_DATA = "/playerData-2.0.1.dat";
@@ -108,7 +108,7 @@ public class UIController : Singleton<UIController> {
 		}
 
 		storeController = GetComponent<StoreController>();
-		uiMenu = menu.GetComponent<UIMenuContent>();
+		uiMenu = menu.GetComponent<UIView>();
 
 		demoManager = GameObject.Find("DemoManager").GetComponent<DemoManager>();
 

@@ -59,8 +59,7 @@ public class UIHUD : MonoBehaviour
         status.SetActive(true);
         debug.SetActive(false);
 
-        // Applies the current mode once at start; the method body is empty, so this has no effect
-        // for now.
+        // Applies the current mode once at start.
         SetStereoMode(SceneController.stereoMode);
     }
 
@@ -71,8 +70,12 @@ public class UIHUD : MonoBehaviour
         transform.rotation = Quaternion.LookRotation(reference.forward, reference.up);
     }
 
+    /// <summary>
+    /// In stereo the canvas floats in front of the head; otherwise it stays where it is.
+    /// </summary>
     public void SetStereoMode(bool stereo)
     {
+        canvas.autoRotate = stereo;
     }
 
     /// <summary>
@@ -139,7 +142,7 @@ public class UIHUD : MonoBehaviour
     public void ShowIndication(string text, int fontSize, float seconds = 10.0f)
     {
         string id = "Group/Indication";
-        UINotification notification = transform.Find(id).gameObject.GetComponentInChildren<UINotification>();
+        UINotification notification = transform.Find(id).gameObject.GetComponentInChildren<UINotification>(true);
         if (notification != null)
         {
             notification.ShowNotification(text, fontSize, seconds);
@@ -149,7 +152,7 @@ public class UIHUD : MonoBehaviour
     public void HideIndication()
     {
         string id = "Group/Indication";
-        UINotification notification = transform.Find(id).gameObject.GetComponentInChildren<UINotification>();
+        UINotification notification = transform.Find(id).gameObject.GetComponentInChildren<UINotification>(true);
         if (notification != null)
         {
             notification.HideNotification();
@@ -171,15 +174,22 @@ public class UIHUD : MonoBehaviour
 
     private void SetSelector(bool selected)
     { 
+        transform.Find("Group/Selector/Mark").gameObject.SetActive(selected);
     }
 
     // Selector
 
+    /// <summary>
+    /// Shows the selector while a target is being chosen; selected adds its mark.
+    /// </summary>
     public void ShowSelector(bool selected)
     { 
+        DisplayElement("Group/Selector", true);
+        SetSelector(selected);
     }
 
     public void HideSelector()
     {
+        DisplayElement("Group/Selector", false);
     }
 }

@@ -130,7 +130,7 @@ public class UISignal : MonoBehaviour
             // The check treats the marker as open when its depth is greater than the scene depth
             // or when either meter returns -1.
             bool open = (markerDepth > sceneDepth || markerDepth == -1.0f || sceneDepth == -1.0f);
-            if (open)
+            if (!open)
             {
                 timeOccluded += Time.deltaTime;
             }
@@ -139,9 +139,9 @@ public class UISignal : MonoBehaviour
                 timeOccluded = 0.0f;
             }
 
-            // The open state must hold for half a second before it counts, which filters
+            // The closed state must hold for half a second before it counts, which filters
             // single-frame depth flicker.
-            isOccluded = open && (timeOccluded >= 0.5f);
+            isOccluded = !open && (timeOccluded >= 0.5f);
 
             bool visible = inViewport && !isOccluded;
             if (visible)

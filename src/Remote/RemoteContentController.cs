@@ -128,7 +128,7 @@ namespace Remote
 
 		private void UpdateContentVersion()
 		{
-			JSONObject node = JSON.Parse("{}").AsObject;
+			SimpleJSON.JSONObject node = JSON.Parse("{}").AsObject;
 			node["version"].AsInt = 1;
 			node["msg"] = "GET_CONTENT_VERSION";
 			string data = Cipher.Encrypt( node.ToString() );
