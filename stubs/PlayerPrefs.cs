@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static JObject prefs;
+        static string loadedFrom;
 
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
@@ -15,8 +16,11 @@ namespace UnityEngine
         {
             get
             {
-                if (prefs == null)
+                if (prefs == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
                     prefs = File.Exists(FilePath) ? JObject.Parse(File.ReadAllText(FilePath)) : new JObject();
+                }
                 return prefs;
             }
         }
