@@ -118,7 +118,6 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString = "$0.99";
         public string isoCurrencyCode = "USD";
         public decimal localizedPrice = 0.99m;
     }

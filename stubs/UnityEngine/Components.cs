@@ -9,11 +9,8 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal int hash;
         public float length { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public int shortNameHash { get { return hash; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
     }
 
     public class AnimatorEvent
@@ -67,7 +64,6 @@ namespace UnityEngine
         public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetBool(int id, bool value) { SetBool(Name(id), value); }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
         /// <summary>A trigger named as a state starts that state.</summary>
         public void SetTrigger(string name)
         {
@@ -95,7 +91,6 @@ namespace UnityEngine
             float multiplier = SpeedParameter();
             return new AnimatorStateInfo
             {
-                hash = StringToHash(state),
                 length = multiplier == 0 ? float.PositiveInfinity : clip / multiplier,
                 normalizedTime = normalizedTime
             };
@@ -124,8 +119,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float nearClipPlane = 0.3f;
-        public RenderTexture targetTexture;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 

@@ -181,7 +181,6 @@ namespace UnityEngine
                 string name = sceneToLoad;
                 sceneToLoad = null;
                 foreach (GameObject go in Objects().Where(o => o.transform.parent == null && !o.keepOnLoad).ToList()) DestroyNow(go);
-                SceneManagement.SceneManager.activeScene = new SceneManagement.Scene(name);
                 SceneBuilder(name);
             }
         }
@@ -228,18 +227,13 @@ namespace UnityEngine
 
         // ---- coroutines ------------------------------------------------------------------------------
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, methodName = methodName };
+            Coroutine c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             Step(c);
             if (!c.done) coroutines.Add(c);
             return c;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in coroutines.Where(c => c.owner == owner && (methodName == null || c.methodName == methodName))) c.done = true;
         }
 
         private static void Step(Coroutine c)
@@ -278,7 +272,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Coroutine waitFor;
         internal float waitUntil;

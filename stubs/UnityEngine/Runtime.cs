@@ -15,15 +15,13 @@ namespace UnityEngine
         public static float timeScale = 1f;
         /// <summary>When above 0, every frame advances 1/captureFramerate seconds whatever the real time.</summary>
         public static int captureFramerate;
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float unscaled)
         {
             deltaTime = unscaled * timeScale;
             time += deltaTime;
-            frameCount++;
         }
-        internal static void Reset() { deltaTime = 0; time = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { deltaTime = 0; time = 0; timeScale = 1f; }
     }
 
     public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
@@ -171,9 +169,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        private readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { Vector3 p; positions.TryGetValue(index, out p); return p; }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public class SkinnedMeshRenderer : Renderer
@@ -187,16 +183,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; private set; }
-        public Scene(string name) { this.name = name; }
-    }
-
     public static class SceneManager
     {
-        internal static Scene activeScene;
-        public static Scene GetActiveScene() { return activeScene; }
         /// <summary>Loads the scene at the end of the frame, as Unity does.</summary>
         public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName); }
     }
