@@ -1,6 +1,8 @@
 // The tests drive the example host (example/Program.cs) as a user does, with a fixed frame step.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,10 +20,28 @@ public static class Host
         Environment.SetEnvironmentVariable("WWW_SERVER", server);
         EngineHost.Reset();
         Time.captureFramerate = 60;
-        UIController.fromScene = false;
+        ResetStatics();
         Program.Start();
         Run("frames 2");
         return persistent;
+    }
+
+    /// <summary>A restart is a new process: the game's static fields are cleared and each class's static
+    /// initializer runs again (called through IL, since reflection runs it only once).</summary>
+    private static void ResetStatics()
+    {
+        foreach (Type type in typeof(UIController).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters) continue;
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
+            if (type.TypeInitializer == null) continue;
+            DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, type.Module, true);
+            ILGenerator il = init.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            init.Invoke(null, null);
+        }
     }
 
     /// <summary>Runs the host's commands, each followed by a frame.</summary>

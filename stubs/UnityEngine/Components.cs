@@ -22,13 +22,15 @@ namespace UnityEngine
     }
 
     /// <summary>A transition of the animator's state machine: from a state (any when null) to another when
-    /// an integer parameter takes a value.</summary>
+    /// an integer parameter takes a value. As in Unity, the source stays the current state for the blend's
+    /// duration (seconds of clip time), and the destination then starts that far in.</summary>
     public class AnimatorTransition
     {
         public string from;
         public string parameter;
         public int value;
         public string to;
+        public float duration;
     }
 
     public class Animator : Behaviour
@@ -46,6 +48,8 @@ namespace UnityEngine
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         private string state;
         private float normalizedTime;
+        private AnimatorTransition transition;
+        private float transitionTime;
 
         public static int StringToHash(string name)
         {
@@ -75,6 +79,7 @@ namespace UnityEngine
         {
             state = stateName;
             normalizedTime = float.IsNegativeInfinity(time) ? 0 : time;
+            transition = null;
         }
         public void Play(int stateNameHash, int layer, float time) { Play(Name(stateNameHash), layer, time); }
 
@@ -99,8 +104,17 @@ namespace UnityEngine
         void Update()
         {
             float clip;
-            AnimatorTransition next = transitions.FirstOrDefault(t => (t.from == null || t.from == state) && t.to != state && GetInteger(t.parameter) == t.value);
-            if (next != null) Play(next.to, 0, 0);
+            if (transition == null)
+            {
+                transition = transitions.FirstOrDefault(t => (t.from == null || t.from == state) && t.to != state && GetInteger(t.parameter) == t.value);
+                transitionTime = 0;
+            }
+            else transitionTime += Time.deltaTime * speed * SpeedParameter();
+            if (transition != null && transitionTime >= transition.duration)
+            {
+                clips.TryGetValue(transition.to, out clip);
+                Play(transition.to, 0, clip > 0 ? transition.duration / clip : 0);
+            }
             if (state == null || !clips.TryGetValue(state, out clip) || clip <= 0) return;
             float before = normalizedTime;
             normalizedTime += Time.deltaTime * speed * SpeedParameter() / clip;

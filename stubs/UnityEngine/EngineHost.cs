@@ -218,7 +218,11 @@ namespace UnityEngine
         /// <summary>Clears the scene and the clock (tests start from nothing).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) go.destroyed = true;
+            foreach (GameObject go in objects.ToList())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); coroutines.Clear(); toDestroy.Clear();
             sceneToLoad = null;
             Time.Reset();
