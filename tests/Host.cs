@@ -1,6 +1,8 @@
 // The tests drive the example host (example/Program.cs) as a user does, with a fixed frame step.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
@@ -11,10 +13,23 @@ using Xunit;
 
 public static class Host
 {
-    /// <summary>A fresh launch: an empty scene, the Menu loaded, and its persistent folder (a new one unless
-    /// given). Without a server, requests go to a closed loopback port and fail at once, as offline.</summary>
-    public static string Start(string persistent = null, string server = "http://127.0.0.1:9")
+    /// <summary>A server that accepts and never answers: the launch's requests stay pending, so no failed
+    /// request closes a dialog a test opens.</summary>
+    private static readonly TcpListener Listener = Listen();
+    public static readonly string Silent = "http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port;
+
+    private static TcpListener Listen()
     {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        return listener;
+    }
+
+    /// <summary>A fresh launch: an empty scene, the Menu loaded, and its persistent folder (a new one unless
+    /// given). Requests go to the given server, by default the silent one.</summary>
+    public static string Start(string persistent = null, string server = null)
+    {
+        server = server ?? Silent;
         persistent = persistent ?? Directory.CreateTempSubdirectory("persistent").FullName;
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", persistent);
         Environment.SetEnvironmentVariable("WWW_SERVER", server);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
@@ -11,22 +9,13 @@ using Xunit;
 
 public class MenuTests
 {
-    // A server that never answers: the launch's requests stay pending, so no failure closes a dialog.
-    static readonly TcpListener Silent = Listen();
     const string Panel = "Canvas/Content/Home/Scroll/Panel/";
     const string Settings = "Canvas/Content/Settings/Panel/";
     const string Larynx = "click " + Panel + "respiratory/Button;click " + Panel + "upper-airways/Button;click " + Panel + "larynx/Button";
 
-    static TcpListener Listen()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        return listener;
-    }
-
     static string Launch(string dir = null)
     {
-        return Host.Start(dir, "http://127.0.0.1:" + ((IPEndPoint)Silent.LocalEndpoint).Port);
+        return Host.Start(dir);
     }
 
     static bool Shown(string path)

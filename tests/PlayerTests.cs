@@ -1,14 +1,10 @@
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class PlayerTests
 {
-    // A server that never answers: the launch's requests stay pending, so no failure closes the tutorial prompt.
-    static readonly TcpListener Silent = Listen();
     const string Panel = "Canvas/Content/Home/Scroll/Panel/";
     const string Nav = "click UIHUD/Group/Navigation/";
     const string Head = "turn Cameras/VRCamera/CameraAdaptor/MainCamera 0 ";
@@ -16,18 +12,11 @@ public class PlayerTests
     const string Indication = "UIHUD/Group/Indication/Text";
     const string Spanish = "click Canvas/Menu/Home/Settings;click Canvas/Content/Settings/Panel/Language/ButtonDisabled;click Canvas/Menu/Back/Button";
 
-    static TcpListener Listen()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        return listener;
-    }
-
     /// <summary>Launches, runs the menu commands, starts the free tract "lungs" (a driven scene), skips the
     /// tutorial and runs the frames.</summary>
     static SceneController Lungs(int frames = 150, string menu = null)
     {
-        Host.Start(null, "http://127.0.0.1:" + ((IPEndPoint)Silent.LocalEndpoint).Port);
+        Host.Start();
         if (menu != null) Host.Run(menu.Split(';'));
         Host.Run("click " + Panel + "respiratory/Button", "click " + Panel + "lower-airways/Button", "click " + Panel + "lungs/Button",
             "click ModalCanvas/Panel/ButtonSecondary", "frames " + frames);

@@ -72,16 +72,17 @@ namespace Remote {
         {
             if (!File.Exists(path))
             {
+                PlayerPrefs.SetString("DriveControlVersion", Application.version);
                 PurgeControlFile(path);
             } else
             {
-                // If the file exists but no version is stored yet, the empty preference differs
-                // from the app version, so the first run also purges.
-                string previousAppVersion = PlayerPrefs.GetString("ControlVersion");
+                // The version is stored when the file is made, and under its own key, so only a
+                // new app version purges, here and in RemoteContentController alike.
+                string previousAppVersion = PlayerPrefs.GetString("DriveControlVersion");
                 // Check if application version differs from control file version
                 if (!previousAppVersion.Equals(Application.version))
                 {
-                    PlayerPrefs.SetString("ControlVersion", Application.version);
+                    PlayerPrefs.SetString("DriveControlVersion", Application.version);
                     // if it is, a new app version was installed and should purge the control file
                     PurgeControlFile(path, true);
                 }

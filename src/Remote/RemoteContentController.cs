@@ -54,6 +54,7 @@ namespace Remote
 		{
 			if (!File.Exists(path))
 			{
+				PlayerPrefs.SetString("ControlVersion", Application.version);
 				PurgeControlFile(path);
 			}
 			else 

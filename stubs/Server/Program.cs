@@ -10,35 +10,57 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Threading;
 
-class Program
+public class Program
 {
     static string dataFolder;
 
     static void Main(string[] args)
     {
-        int port = int.Parse(args[0]);
-        dataFolder = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
+        Start(int.Parse(args[0]), args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data"));
+        Console.WriteLine("Serving " + dataFolder + " on http://127.0.0.1:" + args[0]);
+        Thread.Sleep(Timeout.Infinite);
+    }
 
+    /// <summary>
+    /// Answers on the port from the data folder, in the background, until the listener is stopped.
+    /// </summary>
+    public static HttpListener Start(int port, string folder)
+    {
+        dataFolder = folder;
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
-        Console.WriteLine("Serving " + dataFolder + " on http://127.0.0.1:" + port);
-
-        while (true)
+        new Thread(() =>
         {
-            HttpListenerContext context = listener.GetContext();
-            HttpListenerRequest request = context.Request;
-            string body = Answer(request.HttpMethod, request.Url.AbsolutePath);
-            Console.WriteLine(request.HttpMethod + " " + request.Url.PathAndQuery + " -> " + (body == null ? 404 : 200));
+            while (listener.IsListening)
+            {
+                try
+                {
+                    Reply(listener.GetContext());
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped, or the client went away.
+                }
+            }
+        }) { IsBackground = true }.Start();
+        return listener;
+    }
 
-            HttpListenerResponse response = context.Response;
-            response.StatusCode = body == null ? 404 : 200;
-            byte[] bytes = Encoding.UTF8.GetBytes(body ?? "Not found");
-            response.ContentLength64 = bytes.Length;
-            response.OutputStream.Write(bytes, 0, bytes.Length);
-            response.Close();
-        }
+    static void Reply(HttpListenerContext context)
+    {
+        HttpListenerRequest request = context.Request;
+        string body = Answer(request.HttpMethod, request.Url.AbsolutePath);
+        Console.WriteLine(request.HttpMethod + " " + request.Url.PathAndQuery + " -> " + (body == null ? 404 : 200));
+
+        HttpListenerResponse response = context.Response;
+        response.StatusCode = body == null ? 404 : 200;
+        byte[] bytes = Encoding.UTF8.GetBytes(body ?? "Not found");
+        response.ContentLength64 = bytes.Length;
+        response.OutputStream.Write(bytes, 0, bytes.Length);
+        response.Close();
     }
 
     /// <summary>
