@@ -21,7 +21,7 @@ public static class Program
         EngineHost.Broadcast("OnApplicationQuit");
     }
 
-    /// <summary>The host values (the catalog's version, an Android phone), then the Menu.</summary>
+    /// <summary>The host values (the catalog's version, an Android phone), then the Menu's first frame.</summary>
     public static void Start()
     {
         catalog = JObject.Parse(Resources.Load<TextAsset>("IO/JSON/content").text);
@@ -30,6 +30,7 @@ public static class Program
         Screen.width = 1920; Screen.height = 1080; Screen.dpi = 441;
         EngineHost.SceneBuilder = Build;
         Build("Menu");
+        EngineHost.Frame();
     }
 
     /// <summary>Runs one command, then a frame; false on quit.</summary>
