@@ -174,10 +174,8 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        private readonly Dictionary<int, float> weights = new Dictionary<int, float>();
         public Bounds localBounds;
-        public void SetBlendShapeWeight(int index, float value) { weights[index] = value; }
-        public float GetBlendShapeWeight(int index) { float w; weights.TryGetValue(index, out w); return w; }
+        public void SetBlendShapeWeight(int index, float value) { }
     }
 }
 
