@@ -283,12 +283,17 @@ public class SceneController : MonoBehaviour
         locations = new List<Location>();
         targets = new List<Target>();
         hotspots = new List<Hotspot>();
-        // A pending next scene replaces the current one before its clips are loaded.
+        // Each scene starts paused, with its scene targets available, whatever the scene before it left.
+        sceneState = SceneState.pause;
+        nextSceneAvailable = true;
+
+        // A pending next scene replaces the current one before its clips are loaded, and is then cleared.
         if (scene != null)
         {
             if (nextScene != null)
             {
                 scene = nextScene;
+                nextScene = null;
             }
 
             // multiple clips

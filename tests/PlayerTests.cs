@@ -150,6 +150,19 @@ public class PlayerTests
         Assert.Equal(bought ? "Look at a target to choose where to go" : "This scene is not available. Get it in the store.", Host.Text(Indication));
         Host.Run("frames 240");
         Assert.Equal(bought ? "digestive-teeth" : "respiratory-lungs", Object.FindObjectOfType<SceneController>().sceneId);
+        Host.Run("key e", "frames 300", "click " + Panel + "lungs/Button", "frames 2");
+        Assert.NotNull(Find("Labels/Lungs"));
+    }
+
+    [Fact]
+    public void AfterAnExitTheNextSceneStartsPausedAndItsAreaPromptsAnew()
+    {
+        Lungs();
+        Host.Run(Tracker + "3", "frames 10", "click Targets/switch/targetscene-digestive-teeth/Marker/Button", "key e", "frames 300",
+            "click " + Panel + "lungs/Button", "frames 60");
+        Assert.True(Object.FindObjectOfType<SceneController>().AnimationIsPaused());
+        Host.Run("frames 90", Tracker + "3", "frames 10");
+        Assert.Equal("Look at a target to choose where to go", Host.Text(Indication));
     }
 
     [Fact]
