@@ -1,8 +1,19 @@
-// Stand-in for the Google Analytics plugin's GoogleAnalyticsV4 component: writes each hit to the log.
+// Stand-in for the Google Analytics plugin's GoogleAnalyticsV4 component: one tracker kept across scene
+// loads, writing each hit to the log.
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour
 {
+    private static GoogleAnalyticsV4 instance;
+
+    // The tracker outlives scene loads; a scene loaded again drops its own copy and keeps the first.
+    void Awake()
+    {
+        if (instance) { Destroy(gameObject); return; }
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void StartSession()
     {
         Debug.Log("[GoogleAnalytics] StartSession");

@@ -296,6 +296,10 @@ public class ServiceTests : IDisposable
         Assert.Contains("[GoogleAnalytics] Screen Home", log);
         Assert.Contains("[Firebase] LogEvent add_to_cart", log);
         Assert.Contains("[Fabric] StartCheckout", log);
+        log = Output(() => Host.Run("click Canvas/Menu/Back/Button", "click " + Panel + "respiratory/Button", "click " + Panel + "upper-airways/Button",
+            "click " + Panel + "larynx/Button", "click ModalCanvas/Panel/ButtonSecondary", "frames 2", "key e", "frames 300", "click Canvas/Menu/Back/Button"));
+        Assert.Contains("[GoogleAnalytics] Event Scene / Exit / Respiratory-Upper airways-Larynx", log);
+        Assert.Contains("[GoogleAnalytics] Screen Tracts", log.Substring(log.IndexOf("Scene / Exit")));
         Dictionary<string, object> tags = null;
         OneSignal.GetTags(t => tags = t);
         Assert.Equal("free", tags["user_classifier"]);
