@@ -117,7 +117,7 @@ public class VocalsAnimation : UnityEngine.MonoBehaviour {
 	}
 	
 	void Update(){
-		heading = valves[0].localBounds.center - cam.transform.position;
+		heading = valves[0].bounds.center - cam.transform.position;
 		distance = heading.magnitude;
 		anim.SetFloat("distance", distance);
 		foreach (SkinnedMeshRenderer valve in valves){

@@ -20,9 +20,8 @@ public class CameraController : MonoBehaviour
 	// private methods
 	void Start()
     {
-        // The shift binds tighter than ~, so this is (~1) << layer rather than ~(1 << layer). The
-        // resulting mask is passed to Raycast as its layer mask.
-        ignoredLayers = ~1 << LayerMask.NameToLayer("Cameras");
+        // Every layer but Cameras; the mask is passed to Raycast as its layer mask.
+        ignoredLayers = ~(1 << LayerMask.NameToLayer("Cameras"));
         center = transform.Find ("CameraAdaptor/MainCamera");
 		col = gameObject.GetComponent<SphereCollider> ();
 		col.radius = radius;

@@ -28,12 +28,13 @@ public class CameraFollower : MonoBehaviour
 
 	void LateUpdate()
     {
-        // When disabled, the camera snaps to the tracker, but the smoothing below still runs in
-        // the same frame.
+        // When disabled, the camera snaps to the tracker and the smoothing below is skipped.
         if (disabled)
         {
             transform.position = cameraTracker.position;
             transform.forward = cameraTracker.forward;
+            target = cameraTracker.position;
+            return;
         }
 
 		// The intermediate target chases the tracker at twice the movement speed, so the camera

@@ -55,6 +55,7 @@ public class HintManager : Singleton<HintManager>
 
 	public static List<Hint> GetHints()
 	{
+		hints = new List<Hint>();
 		if (sceneId != null) {
 			JSONObject items = root.GetField(language).GetField(sceneId);
 

@@ -101,7 +101,7 @@ public class SceneController : MonoBehaviour
     /// <summary>
     /// End playing frame
     /// </summary>
-    private static int finalFrame = 2000;
+    private int finalFrame = 2000;
 
     /// <summary>
     /// Current frame being played
@@ -669,8 +669,8 @@ public class SceneController : MonoBehaviour
     public void Play(bool force = false)
     {
         // Without force, play does not resume while the head faces back or while the scene is
-        // stopped.
-        if (force || (gyroState != GyroState.back && sceneState != SceneState.stop))
+        // stopped. Once the scene exits, nothing leaves the exit state.
+        if (sceneState != SceneState.exit && (force || (gyroState != GyroState.back && sceneState != SceneState.stop)))
         {
             sceneState = SceneState.play;
         }
@@ -681,7 +681,12 @@ public class SceneController : MonoBehaviour
     /// </summary>
     public void Pause(bool force = false)
     {
-        // A forced pause sets stop, which only a forced Play leaves.
+        // A forced pause sets stop, which only a forced Play leaves. The exit state is kept, so
+        // the end of the scene is not checked again.
+        if (sceneState == SceneState.exit)
+        {
+            return;
+        }
         if (force)
         {
             sceneState = SceneState.stop;

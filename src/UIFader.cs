@@ -92,14 +92,16 @@ public class UIFader : MonoBehaviour
     public void FadeOut()
     {
         fadeOut = true;
-        // Started by name so both fades share the Delay routine; fadeOut is read after the wait,
-        // so the last call before the delay ends decides the direction.
+        // Started by name so both fades share the Delay routine; a pending delay is stopped, so
+        // only the last call fades.
+        StopCoroutine("Delay");
         StartCoroutine("Delay");
     }
 
     public void FadeIn()
     { 
         fadeOut = false;
+        StopCoroutine("Delay");
         StartCoroutine("Delay");
     }
 

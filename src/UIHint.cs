@@ -145,11 +145,13 @@ public class UIHint : MonoBehaviour
         EventManager.TriggerEvent("hint", "show", 1);
 
         isActive = true;
+        Hint shown = hint;
 
         yield return new WaitForSeconds(timeout);
 
-        // Skips auto-hide if the hint was already hidden during the timeout.
-        if (isActive)
+        // Skips auto-hide if the hint was already hidden, or another one shown, during the
+        // timeout.
+        if (isActive && hint == shown)
         {
             Hide();
         }

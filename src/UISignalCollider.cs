@@ -36,7 +36,7 @@ public class UISignalCollider : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
-        if (other.tag.Equals("Signal"))
+        if (other.tag.Equals("Signal") && signal != null)
         {
             // The offset is kept after contact ends; it is only overwritten by later overlaps.
             signal.collisionVector = (other.transform.position - transform.position);

@@ -102,8 +102,10 @@ public class CatalogTests
     {
         Host.Start();
         HintManager.SetLanguage(language);
-        HintManager.SetSceneId(scene);
         HintManager.SetMode(mode);
+        HintManager.SetSceneId("respiratory-lungs");
+        HintManager.GetHints();
+        HintManager.SetSceneId(scene);
         List<Hint> hints = HintManager.GetHints();
         Assert.Equal(new[] { "navigation", "minimap" }, hints.ConvertAll(h => h.Id));
         Assert.Equal(title, hints[0].Title);
@@ -116,7 +118,6 @@ public class CatalogTests
     public void EveryCatalogSceneHasHintsInEachLanguageAndMode()
     {
         Host.Start();
-        int seen = 0;
         foreach (string language in new[] { "English", "Spanish" })
             foreach (string mode in new[] { "fullscreen", "stereo" })
                 foreach (ContentItem scene in ContentManager.GetScenes())
@@ -124,9 +125,7 @@ public class CatalogTests
                     HintManager.SetLanguage(language);
                     HintManager.SetMode(mode);
                     HintManager.SetSceneId(scene.GetId());
-                    List<Hint> hints = HintManager.GetHints();
-                    Assert.True(hints.Count > seen, language + " " + mode + " " + scene.GetId());
-                    seen = hints.Count;
+                    Assert.True(HintManager.GetHints().Count > 0, language + " " + mode + " " + scene.GetId());
                 }
     }
 }

@@ -70,7 +70,11 @@ public class PlayerTests
     public void SceneEndShowsTheEndMessageFadesAndReturnsToTheMenu()
     {
         Lungs();
-        Host.Run(Nav + "faster", "frames 440");
+        TextWriter console = System.Console.Out;
+        StringWriter log = new StringWriter();
+        System.Console.SetOut(log);
+        try { Host.Run(Nav + "faster", "frames 440", Head + "90 0", "frames 10"); } finally { System.Console.SetOut(console); }
+        Assert.Single(Regex.Matches(log.ToString(), "Event Scene / End"));
         Assert.Equal("End of the scene", Host.Text(Indication));
         Assert.NotNull(Find("UIHUD"));
         Host.Run("frames 240");
@@ -191,6 +195,53 @@ public class PlayerTests
         Assert.False(hint.isActive);
         Assert.Contains("State: play", Overlay());
         Assert.NotNull(Find("EventSystem"));
+        Host.Run(Tracker + "6", "frames 500");
+        Assert.True(hint.isActive);
+        Assert.Contains("State: fast", Overlay());
+    }
+
+    class Gazed : MonoBehaviour
+    {
+        public bool targeted;
+        void Targeting() { targeted = true; }
+    }
+
+    [Fact]
+    public void GazeSendsTargetingToAnObjectTaggedTarget()
+    {
+        Lungs();
+        Transform eye = Find("Cameras/VRCamera/CameraAdaptor/MainCamera").transform;
+        GameObject target = new GameObject("Gazed") { tag = "Target" };
+        target.AddComponent<BoxCollider>();
+        Gazed gazed = target.AddComponent<Gazed>();
+        target.transform.position = eye.position + eye.forward * 3;
+        Host.Run("frames 1");
+        Assert.True(gazed.targeted);
+    }
+
+    [Fact]
+    public void ADisabledFollowerSnapsToTheTracker()
+    {
+        Lungs();
+        Find("Cameras/VRCamera").GetComponent<CameraFollower>().disabled = true;
+        Host.Run(Tracker + "0.5");
+        Near(Find("Cameras/CameraTracker").transform.position, Find("Cameras/VRCamera").transform.position);
+    }
+
+    [Fact]
+    public void VocalsTellTheAnimatorTheirDistanceFromTheCamera()
+    {
+        EngineHost.Reset();
+        new GameObject("VRCamera");
+        GameObject vocals = new GameObject("Vocals");
+        Animator anim = vocals.AddComponent<Animator>();
+        GameObject valve = new GameObject("Valve");
+        valve.transform.parent = vocals.transform;
+        valve.AddComponent<SkinnedMeshRenderer>();
+        vocals.AddComponent<VocalsAnimation>();
+        vocals.transform.position = new Vector3(0, 0, 5);
+        EngineHost.Frame();
+        Assert.Equal(5f, anim.GetFloat("distance"), 2);
     }
 
     [Theory]

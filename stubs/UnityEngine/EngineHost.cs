@@ -240,6 +240,11 @@ namespace UnityEngine
             return c;
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner, string name)
+        {
+            foreach (Coroutine c in coroutines.Where(c => c.owner == owner && c.name == name).ToList()) { c.done = true; coroutines.Remove(c); }
+        }
+
         private static void Step(Coroutine c)
         {
             while (!c.done)
@@ -276,6 +281,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
+        internal string name;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Coroutine waitFor;
         internal float waitUntil;

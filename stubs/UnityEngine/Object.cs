@@ -201,8 +201,12 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             IEnumerator routine = (IEnumerator)EngineHost.Invoke(this, methodName, value, true);
-            return EngineHost.StartCoroutine(this, routine);
+            Coroutine c = EngineHost.StartCoroutine(this, routine);
+            c.name = methodName;
+            return c;
         }
+        /// <summary>Stops this behaviour's coroutines started by that method name.</summary>
+        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
     }
 
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }

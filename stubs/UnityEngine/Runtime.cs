@@ -175,6 +175,8 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Bounds localBounds;
+        /// <summary>The local bounds placed in world space (position and scale; rotation is not applied).</summary>
+        public Bounds bounds { get { return new Bounds(transform.TransformPoint(localBounds.center), Vector3.Scale(localBounds.size, transform.lossyScale)); } }
         public void SetBlendShapeWeight(int index, float value) { }
     }
 }
