@@ -1029,9 +1029,6 @@ public class UIController : Singleton<UIController> {
 			} catch (Exception e) {
 				Debug.Log("Failed to deserialize. Reason: " + e.Message);
 				LoadDefaultSettings();
-				// Defaults are loaded before the rethrow, so data is usable even though the
-				// exception leaves Awake; the finally still closes the file.
-				throw;
 			} finally {
 				file.Close();	
 			}	

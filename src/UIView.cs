@@ -40,13 +40,14 @@ public class UIView : MonoBehaviour
         views[currentView].GetComponent<CanvasGroup>().blocksRaycasts = false;
 
         // Open new view
+        int lastView = currentView;
         currentView = view;
         views[currentView].SetBool(OpenedHash, true);
         views[currentView].GetComponent<CanvasGroup>().interactable = true;
         views[currentView].GetComponent<CanvasGroup>().blocksRaycasts = true;
 
-        // Count opened views
-        openedViews += (currentView > 0 ? 1 : -1);
+        // Count opened views: a switch between two open views leaves the count as it is
+        openedViews += (currentView > 0 ? (lastView > 0 ? 0 : 1) : -1);
         openedViews = openedViews >= 0 ? openedViews : 0;
     }    
 }

@@ -24,6 +24,7 @@ public class CatalogTests
         Assert.Equal("Start", Host.Text(Panel + "larynx/Button/Text"));
         Host.Run("click Canvas/Menu/Back/Button", "click Canvas/Menu/Back/Button");
         Assert.Equal("Respiratory", Host.Text(Panel + "respiratory/Title"));
+        Assert.False(UIView.menuOpen);
 
         Host.Run("click Canvas/Menu/Home/Settings", "click Canvas/Content/Settings/Panel/Language/ButtonDisabled",
             "click Canvas/Menu/Back/Button");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
@@ -165,11 +164,14 @@ public class MenuTests
     }
 
     [Fact]
-    public void ASettingsFileWithAForeignTypeIsRefused()
+    public void ASettingsFileWithAForeignTypeIsRefusedAndTheLaunchGoesOnWithTheDefaults()
     {
-        string dir = Launch();
+        string dir = Directory.CreateTempSubdirectory("persistent").FullName;
         Save(dir, new List<DateTime> { DateTime.Now });
-        Assert.Throws<SerializationException>(() => UIController.Instance.LoadSettings());
+        Launch(dir);
+        Host.Run("click Canvas/Menu/Home/Settings");
+        Assert.Equal("Sync data", Host.Text(Settings + "Data/Button/Text"));
+        Assert.True(GameObject.Find(Settings + "Language").GetComponent<UIToggle>().active);
     }
 
     [Theory]
