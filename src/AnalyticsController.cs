@@ -251,6 +251,7 @@ public class AnalyticsController : Singleton<AnalyticsController> {
 
     public static void DryRun() {
         trackingUnity = false;
+        trackingFirebase = false;
         trackingFabric = false;
         trackingFacebook = false;
         trackingGoogleAnalytics = false;

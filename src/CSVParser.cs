@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
@@ -78,20 +79,18 @@ public class CSVParser : MonoBehaviour {
 					string[] data = lines[i].Split (new char[]{ ',' });
 					
 					Label label = new Label ();
-					// float.Parse uses the current culture. Under a decimal-comma culture, "1.5"
-					// does not parse as 1.5.
-					label.SetPosition (new Vector3 (float.Parse(data [0]), float.Parse (data [1]), float.Parse (data [2])));
+					label.SetPosition (new Vector3 (float.Parse(data [0], CultureInfo.InvariantCulture), float.Parse (data [1], CultureInfo.InvariantCulture), float.Parse (data [2], CultureInfo.InvariantCulture)));
 					
 					// Columns 3 to 5 are rotation. Only column 3 is checked, and if it is set then
 					// 4 and 5 must parse too.
 					if (data[3] != null && data[3] != string.Empty)
 					{
-						label.SetRotation (new Vector3(float.Parse (data[3]), float.Parse(data[4]), float.Parse(data[5])));
+						label.SetRotation (new Vector3(float.Parse (data[3], CultureInfo.InvariantCulture), float.Parse(data[4], CultureInfo.InvariantCulture), float.Parse(data[5], CultureInfo.InvariantCulture)));
 					}
 					
 					if (data[6] != null && data[6] != string.Empty)
 					{
-						label.SetScale (float.Parse (data[6]));
+						label.SetScale (float.Parse (data[6], CultureInfo.InvariantCulture));
 					}
 
                     // IS ORIGINAL MEANT FOR ENGLISH!!
@@ -105,7 +104,7 @@ public class CSVParser : MonoBehaviour {
                     // 2 when missing or empty.
                     if (data.Length > 13 && data[13] != null && data[13] != string.Empty)
                     {
-                        label.SetMaxDistance(float.Parse(data[13]));
+                        label.SetMaxDistance(float.Parse(data[13], CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -113,7 +112,7 @@ public class CSVParser : MonoBehaviour {
                     }
                     if (data.Length > 14 && data[14] != null && data[14] != string.Empty)
                     {
-                        label.SetMinDistance(float.Parse(data[14]));
+                        label.SetMinDistance(float.Parse(data[14], CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -199,16 +198,16 @@ public class CSVParser : MonoBehaviour {
                     string[] data = lines[i].Split(new char[] { ',' });
 
                     Target target = new Target();
-                    target.SetPosition(new Vector3(float.Parse(data[0]), float.Parse(data[1]), float.Parse(data[2])));
+                    target.SetPosition(new Vector3(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[2], CultureInfo.InvariantCulture)));
 
                     if (data[3] != null && data[3] != string.Empty)
                     {
-                        target.SetRotation(new Vector3(float.Parse(data[3]), float.Parse(data[4]), float.Parse(data[5])));
+                        target.SetRotation(new Vector3(float.Parse(data[3], CultureInfo.InvariantCulture), float.Parse(data[4], CultureInfo.InvariantCulture), float.Parse(data[5], CultureInfo.InvariantCulture)));
                     }
 
                     if (data[6] != null && data[6] != string.Empty)
                     {
-                        target.SetScale(float.Parse(data[6]));
+                        target.SetScale(float.Parse(data[6], CultureInfo.InvariantCulture));
                     }
 
                     if (data[7] != null)
@@ -229,11 +228,11 @@ public class CSVParser : MonoBehaviour {
                     // Switch id (column 11) and switch radius (column 12) are required. A short
                     // row throws here.
                     target.SetSwitchId(data[11]);
-                    target.SetSwitchRadius(float.Parse(data[12]));
+                    target.SetSwitchRadius(float.Parse(data[12], CultureInfo.InvariantCulture));
 
                     if (data.Length > 13 && data[13] != null && data[13] != string.Empty)
                     {
-                        target.SetMaxDistance(float.Parse(data[13]));
+                        target.SetMaxDistance(float.Parse(data[13], CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -241,7 +240,7 @@ public class CSVParser : MonoBehaviour {
                     }
                     if (data.Length > 14 && data[14] != null && data[14] != string.Empty)
                     {
-                        target.SetMinDistance(float.Parse(data[14]));
+                        target.SetMinDistance(float.Parse(data[14], CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -288,16 +287,16 @@ public class CSVParser : MonoBehaviour {
                     string[] data = lines[i].Split(new char[] { ',' });
 
                     Hotspot hotspot = new Hotspot();
-                    hotspot.SetPosition(new Vector3(float.Parse(data[0]), float.Parse(data[1]), float.Parse(data[2])));
+                    hotspot.SetPosition(new Vector3(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[2], CultureInfo.InvariantCulture)));
 
                     if (data[3] != null && data[3] != string.Empty)
                     {
-                        hotspot.SetRotation(new Vector3(float.Parse(data[3]), float.Parse(data[4]), float.Parse(data[5])));
+                        hotspot.SetRotation(new Vector3(float.Parse(data[3], CultureInfo.InvariantCulture), float.Parse(data[4], CultureInfo.InvariantCulture), float.Parse(data[5], CultureInfo.InvariantCulture)));
                     }
 
                     if (data[6] != null && data[6] != string.Empty)
                     {
-                        hotspot.SetScale(float.Parse(data[6]));
+                        hotspot.SetScale(float.Parse(data[6], CultureInfo.InvariantCulture));
                     }
 
                     if (locale.Contains("es"))
@@ -333,7 +332,7 @@ public class CSVParser : MonoBehaviour {
                     // 14 and 15.
                     if (data.Length > 14 && data[14] != null && data[14] != string.Empty)
                     {
-                        hotspot.SetMaxDistance(float.Parse(data[14]));
+                        hotspot.SetMaxDistance(float.Parse(data[14], CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -341,7 +340,7 @@ public class CSVParser : MonoBehaviour {
                     }
                     if (data.Length > 15 && data[15] != null && data[15] != string.Empty)
                     {
-                        hotspot.SetMinDistance(float.Parse(data[15]));
+                        hotspot.SetMinDistance(float.Parse(data[15], CultureInfo.InvariantCulture));
                     }
                     else
                     {

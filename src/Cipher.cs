@@ -70,9 +70,8 @@ public static class Cipher
         catch (CryptographicException e)
         {
             Debug.Log(e);
-            // Returns error text instead of throwing, so callers cannot tell failure from
-            // plaintext by type.
-            return "Decription error "+e.ToString();
+            // A failure gives null, so no caller takes it for plaintext.
+            return null;
         }
     }
 }

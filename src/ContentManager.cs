@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,7 +154,7 @@ public class ContentManager : Singleton<ContentManager>
 				}
 				// Price
 				if (prod_json.HasField("Price")) {
-					productItem.SetPrice(float.Parse(prod_json.GetField("Price").ToString()));
+					productItem.SetPrice(float.Parse(prod_json.GetField("Price").ToString(), CultureInfo.InvariantCulture));
 				}
 				// Type
 				if (prod_json.HasField("Type")) {

@@ -25,7 +25,7 @@ public class RemoteImage : MonoBehaviour
 		if(imageDefault.StartsWith("/"))
 			imageDefault = imageDefault.Substring(1);
 		
-		if(!imageLocal.StartsWith("/"))
+		if(!imageLocal.Equals(string.Empty) && !imageLocal.StartsWith("/"))
 			imageLocal = "/" + imageLocal;
 		
 		if(IsCached())
@@ -112,10 +112,11 @@ public class RemoteImage : MonoBehaviour
 		{
 			LoadDefaultImage();
 		}
-		else if (www.isDone && www.texture != null)
+		else if (www.isDone && www.texture is Texture2D downloaded)
 		{
-			Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+			Texture2D texture = new Texture2D(downloaded.width, downloaded.height, TextureFormat.ARGB32, false);
 			www.LoadImageIntoTexture(texture);
+			Destroy(downloaded);
 
 			Rect texRect = new Rect(0, 0, texture.width, texture.height);
 			Sprite sprite = Sprite.Create(texture, texRect, new Vector2(0.5f, 0.5f), 100.0f);
@@ -123,5 +124,6 @@ public class RemoteImage : MonoBehaviour
 			
 			SaveLocalImage(texture);		
 		}
+		www.Dispose();
 	}
 }

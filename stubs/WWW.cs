@@ -21,7 +21,7 @@ namespace UnityEngine
     /// <summary>
     /// A coroutine that yields it waits until the request is done.
     /// </summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool done;
@@ -87,6 +87,12 @@ namespace UnityEngine
         public void LoadImageIntoTexture(Texture2D tex)
         {
             tex.LoadImage(data);
+        }
+
+        /// <summary>Drops the downloaded bytes.</summary>
+        public void Dispose()
+        {
+            data = new byte[0];
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Xunit;
 
 public class CatalogTests
@@ -46,6 +47,19 @@ public class CatalogTests
         Host.Start();
         if (bought != null) ContentManager.GetProduct(bought).Purchase(true);
         Assert.Equal(active, ContentManager.FindItem(item).IsActive());
+    }
+
+    [Fact]
+    public void PricesReadTheSameUnderADecimalCommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Host.Start();
+            Assert.Equal(1.99f, ContentManager.GetProduct("digestive").GetPrice());
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void DecryptReadsAesWithATextIvAndAnswersErrorsAsText()
+    public void DecryptReadsAesWithATextIvAndGivesNullOnAnError()
     {
         string iv = "0123456789abcdef";
         using (Aes aes = Aes.Create())
@@ -30,7 +30,7 @@ public class LibraryTests
             byte[] plain = Encoding.UTF8.GetBytes("{\"status\":\"OK\"}");
             string data = Convert.ToBase64String(aes.CreateEncryptor(Key, Encoding.UTF8.GetBytes(iv)).TransformFinalBlock(plain, 0, plain.Length));
             Assert.Equal("{\"status\":\"OK\"}", Cipher.Decrypt(data, iv));
-            Assert.StartsWith("Decription error", Cipher.Decrypt(Convert.ToBase64String(new byte[16]), iv));
+            Assert.Null(Cipher.Decrypt(Convert.ToBase64String(new byte[16]), iv));
         }
     }
 

@@ -113,6 +113,7 @@ public class ServiceTests : IDisposable
         string url = Serve();
         string dir = Synced(url);
         Assert.True(File.Exists(dir + "/UI/content.json") && File.Exists(dir + "/Locations/respiratory-nose.csv"));
+        Assert.Equal("Airways and lungs", Host.Text(Panel + "respiratory/Title"));
         Host.Start(dir, url);
         Assert.Equal("Airways and lungs", Host.Text(Panel + "respiratory/Title"));
         Host.Run("click Canvas/Menu/Home/Info");
@@ -245,6 +246,20 @@ public class ServiceTests : IDisposable
         Assert.Contains("Server timeout", log);
         Assert.False(Shown("ModalCanvas/Panel"));
         Assert.False(RemoteContentController.IsAvailable("UI", "language"));
+    }
+
+    [Fact]
+    public void AnImageWithoutALocalPathIsShownButNotCached()
+    {
+        string dir = Host.Start();
+        GameObject go = new GameObject("Remote");
+        UnityEngine.UI.Image image = go.AddComponent<UnityEngine.UI.Image>();
+        RemoteImage remote = go.AddComponent<RemoteImage>();
+        remote.imageDefault = remote.imageLocal = "";
+        remote.imageURL = "https://images.example/photo.png";
+        Environment.SetEnvironmentVariable("WWW_SERVER", Fake(path => "image"));
+        Until(() => image.sprite != null);
+        Assert.False(File.Exists(dir + "/.png"));
     }
 
     [Fact]

@@ -200,7 +200,10 @@ namespace Remote
 					completedDownloads++;
 
 					if( completedDownloads == expectedDownloads )
+					{
 						UIModalController.Instance.CancelModal();
+						ContentManager.ReloadUI();
+					}
 				};
 
 				// Define fallback after failed download

@@ -206,7 +206,8 @@ namespace UnityEngine
                 comp.gameObject.components.Remove(comp);
                 return;
             }
-            GameObject go = (GameObject)obj;
+            // An asset (a texture, a sprite) is only marked destroyed.
+            if (!(obj is GameObject go)) { obj.destroyed = true; return; }
             foreach (Transform child in go.transform) DestroyNow(child.gameObject);
             foreach (Component c in go.components.ToList()) if (!(c is Transform)) DestroyNow(c);
             if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
