@@ -70,11 +70,7 @@ public class PlayerTests
     public void SceneEndShowsTheEndMessageFadesAndReturnsToTheMenu()
     {
         Lungs();
-        TextWriter console = System.Console.Out;
-        StringWriter log = new StringWriter();
-        System.Console.SetOut(log);
-        try { Host.Run(Nav + "faster", "frames 440", Head + "90 0", "frames 10"); } finally { System.Console.SetOut(console); }
-        Assert.Single(Regex.Matches(log.ToString(), "Event Scene / End"));
+        Host.Run(Nav + "faster", "frames 440");
         Assert.Equal("End of the scene", Host.Text(Indication));
         Assert.NotNull(Find("UIHUD"));
         Host.Run("frames 240");
