@@ -77,13 +77,13 @@ public class AnalyticsController : Singleton<AnalyticsController> {
 	    string evCategory = "Store";
 	    string evAction = "Add";
 	    string evLabel = name;
-        string name1 = evCategory + " " + evAction + " " + evLabel;
+        string eventName = evCategory + " " + evAction + " " + evLabel;
 
 	    if (trackingGoogleAnalytics && GATracker) {
 	        GATracker.LogEvent(evCategory, evAction, evLabel, 1);
 	    }
         if (trackingUnity) {
-            Analytics.CustomEvent(name1, new Dictionary<string, object>{
+            Analytics.CustomEvent(eventName, new Dictionary<string, object>{
                 { "category", evCategory },
                 { "action", evAction },
                 { "label", evLabel },
@@ -108,13 +108,13 @@ public class AnalyticsController : Singleton<AnalyticsController> {
 	    string evCategory = "Store";
 	    string evAction = "Checkout";
 	    string evLabel = name;
-        string name1 = evCategory + " " + evAction + " " + evLabel;
+        string eventName = evCategory + " " + evAction + " " + evLabel;
 
 	    if (trackingGoogleAnalytics && GATracker) {
 	        GATracker.LogEvent(evCategory, evAction, evLabel, 1);
 	    }
         if (trackingUnity) {
-            Analytics.CustomEvent(name1, new Dictionary<string, object>{
+            Analytics.CustomEvent(eventName, new Dictionary<string, object>{
                 { "category", evCategory },
                 { "action", evAction },
                 { "label", evLabel },

@@ -31,10 +31,10 @@ public class CSVParser : MonoBehaviour {
 	}
 
     private static string[] LoadFile (string file) {
-        string textAsset = System.IO.File.ReadAllText(@file);
+        string text = System.IO.File.ReadAllText(file);
 
-        if (textAsset != null) {
-            return textAsset.Split(new char[] { '\n' });
+        if (text != null) {
+            return text.Split(new char[] { '\n' });
         }
 
         return null;

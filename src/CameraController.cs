@@ -12,7 +12,7 @@ public class CameraController : MonoBehaviour
     // private variables
 	private Transform center;
 	private SphereCollider col;
-    private LayerMask ignoredLayers;
+    private LayerMask raycastLayers;
 
     // public variables
 	public bool target;
@@ -21,7 +21,7 @@ public class CameraController : MonoBehaviour
 	void Start()
     {
         // Every layer but Cameras; the mask is passed to Raycast as its layer mask.
-        ignoredLayers = ~(1 << LayerMask.NameToLayer("Cameras"));
+        raycastLayers = ~(1 << LayerMask.NameToLayer("Cameras"));
         center = transform.Find ("CameraAdaptor/MainCamera");
 		col = gameObject.GetComponent<SphereCollider> ();
 		col.radius = radius;
@@ -41,7 +41,7 @@ public class CameraController : MonoBehaviour
         Debug.DrawRay(center.position, center.forward * distance, Color.yellow);
         // Only colliders tagged "Target" receive the Targeting message; any other hit, or no hit,
         // clears the target flag.
-        if (Physics.Raycast(ray, out hit, distance, ignoredLayers) && hit.collider.tag.Equals("Target"))
+        if (Physics.Raycast(ray, out hit, distance, raycastLayers) && hit.collider.tag.Equals("Target"))
         {
             hit.transform.SendMessage("Targeting");
         }

@@ -355,24 +355,24 @@ public class SceneController : MonoBehaviour
         }
 
         // handle minimap
-        GameObject camera = GameObject.Find("MinimapCamera");
-        if (camera != null)
+        GameObject frontCamera = GameObject.Find("MinimapCamera");
+        if (frontCamera != null)
         {
             // Orthographic size grows by the same factor as the scaled scene objects, so the
             // minimaps frame the same region.
-            camera.GetComponent<Camera>().orthographicSize *= scale;
+            frontCamera.GetComponent<Camera>().orthographicSize *= scale;
             frontTexture = Resources.Load<RenderTexture>("Images/RenderTextures/minimapFront");
         }
-        GameObject camera2 = GameObject.Find("MinimapLateralCamera");
-        if (camera2 != null)
+        GameObject lateralCamera = GameObject.Find("MinimapLateralCamera");
+        if (lateralCamera != null)
         {
-            camera2.GetComponent<Camera>().orthographicSize *= scale;
+            lateralCamera.GetComponent<Camera>().orthographicSize *= scale;
             lateralTexture = Resources.Load<RenderTexture>("Images/RenderTextures/minimapLateral");
         }
-        GameObject camera3 = GameObject.Find("MinimapLongitudinalCamera");
-        if (camera3 != null)
+        GameObject longitudinalCamera = GameObject.Find("MinimapLongitudinalCamera");
+        if (longitudinalCamera != null)
         {
-            camera3.GetComponent<Camera>().orthographicSize *= scale;
+            longitudinalCamera.GetComponent<Camera>().orthographicSize *= scale;
             longitudinalTexture = Resources.Load<RenderTexture>("Images/RenderTextures/minimapLongitudinal");
         }
 
@@ -468,8 +468,8 @@ public class SceneController : MonoBehaviour
                 {
                     // The frame is converted back to normalized time for Animator.Play. With
                     // startFrame 100 and totalFrames 480, playback jumps to 101/480 ≈ 0.21.
-                    float newFrame = (startFrame+1) / totalFrames;
-                    anim.Play(sceneId, -1, newFrame);
+                    float normalizedTime = (startFrame+1) / totalFrames;
+                    anim.Play(sceneId, -1, normalizedTime);
                 }
             }
         }
@@ -910,21 +910,21 @@ public class SceneController : MonoBehaviour
 
     private void ShowMinimap()
     {
-        string[] readers = new string[2] { "T", "T"};
+        string[] letters = new string[2] { "T", "T"};
 
         currentMap = frontTexture;
-        minimap.GetComponent<UIButtonMap>().Setup(currentMap, readers);
+        minimap.GetComponent<UIButtonMap>().Setup(currentMap, letters);
     }
 
     private void ShowMinimap(Location location)
     {
-        string[] readers = new string[2] { "R", "L" };
+        string[] letters = new string[2] { "R", "L" };
         // Orientation letters change for Spanish. The lateral projection overrides both letters
         // regardless of language.
         if(language.Equals("Spanish"))
         {
-            readers[0] = "D";
-            readers[1] = "I";
+            letters[0] = "D";
+            letters[1] = "I";
         }
 
         // Any other projection type keeps the previous currentMap.
@@ -935,15 +935,15 @@ public class SceneController : MonoBehaviour
         else if (location.GetProjectionType() == Location.ProjectionType.lateral)
         {
             currentMap = lateralTexture;
-            readers[0] = "P";
-            readers[1] = "A";
+            letters[0] = "P";
+            letters[1] = "A";
         }
         else if (location.GetProjectionType() == Location.ProjectionType.longitudinal)
         {
             currentMap = longitudinalTexture;
         }
 
-        minimap.GetComponent<UIButtonMap>().Setup(currentMap, readers);
+        minimap.GetComponent<UIButtonMap>().Setup(currentMap, letters);
     }
 
     private void ShowDebug(string text)

@@ -166,10 +166,10 @@ namespace Remote {
                         // Version throws on a malformed string, such as "1.x", which aborts the
                         // loop for the remaining rows.
                         Version latestDataVersion = new Version(versionString);
-                        Version oldAppVersion = new Version(Application.version);
+                        Version appVersion = new Version(Application.version);
 
                         // Continue only if app version is greater than target version
-                        if (oldAppVersion.CompareTo(latestDataVersion) >= 0) {
+                        if (appVersion.CompareTo(latestDataVersion) >= 0) {
                             DownloadNewContent(content[i]);
                         }
                     }
@@ -181,29 +181,29 @@ namespace Remote {
 
         void DownloadNewContent(JSONNode content)
         {
-            string dataType = content["gsx$name"]["$t"].Value;
+            string fileName = content["gsx$name"]["$t"].Value;
             string fileId = content["gsx$id"]["$t"].Value;
             string fileVersion = content["gsx$version"]["$t"].Value;
-            string dataUpperType = content["gsx$type"]["$t"].Value;
+            string fileType = content["gsx$type"]["$t"].Value;
             string fileStatus = content["gsx$status"]["$t"].Value;
             // Only rows with status "update", in any letter case, are downloaded.
             if (fileStatus.ToLower().Equals("update"))
             {
-                string dataFile = GetFilePath(dataUpperType, dataType);
+                string dataFile = GetFilePath(fileType, fileName);
                 // Type and name come from the remote sheet. This keeps the resolved path under the
                 // Drive folder, so values like "../" cannot write elsewhere.
                 if (!IsInsideRootFolder(dataFile))
                 {
-                    Debug.LogWarning("Skipping content outside the Drive folder: " + dataUpperType + "/" + dataType);
+                    Debug.LogWarning("Skipping content outside the Drive folder: " + fileType + "/" + fileName);
                     return;
                 }
 
-                string toEncryptURL = baseURL + fileId + parametersURL;
-                WWW www = new WWW(toEncryptURL);
+                string fileURL = baseURL + fileId + parametersURL;
+                WWW www = new WWW(fileURL);
                 System.Action<string> successCallback = (textResponse) => {
                     // The version is recorded and saved before the file is written. If the write
                     // then fails, the control file still lists the new version.
-                    SetFileVersion(dataUpperType, dataType, fileVersion);
+                    SetFileVersion(fileType, fileName, fileVersion);
 
                     SaveControlFile();
 
