@@ -240,7 +240,7 @@ public class ContentManager : Singleton<ContentManager>
 
 		// Scene item
 		if (item.type == ContentItem.ContentItemType.tract || item.type == ContentItem.ContentItemType.itinerary) {
-			ContentManager.PopulateSceneItem(json, (PlayableItem)item);
+			ContentManager.PopulateSceneItem(json, item);
 		}
 	}
 	
@@ -405,7 +405,7 @@ public class ContentManager : Singleton<ContentManager>
 	}
 	public static bool IsSystemSet()
 	{
-		return !(system == null);
+		return system != null;
 	}
 	public static ContentItem GetSystem()
 	{
@@ -436,7 +436,7 @@ public class ContentManager : Singleton<ContentManager>
 	}
 	public static bool IsSubsystemSet()
 	{
-		return !(subsystem == null);
+		return subsystem != null;
 	}
 	public static ContentItem GetSubsystem()
 	{
@@ -472,7 +472,7 @@ public class ContentManager : Singleton<ContentManager>
 	}
 	public static bool IsTractSet()
 	{
-		return !(tract == null);
+		return tract != null;
 	}
 	public static ContentItem GetTract()
 	{
@@ -511,7 +511,7 @@ public class ContentManager : Singleton<ContentManager>
 	}
 	public static bool IsItinerarySet()
 	{
-		return !(itinerary == null);
+		return itinerary != null;
 	}
 	public static ContentItem GetItinerary()
 	{

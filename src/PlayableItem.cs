@@ -34,7 +34,7 @@ public class PlayableItem : ContentItem
 	
 	public override bool HasScene()
 	{
-		return !(this.scene == null);
+		return this.scene != null;
 	}
 	
 	public override string ToString()

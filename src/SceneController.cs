@@ -389,7 +389,7 @@ public class SceneController : MonoBehaviour
         }
         // stereoMode is static, so the mode chosen in an earlier scene or the menu carries over.
         // forceVR only turns it on.
-        if (stereoMode == true)
+        if (stereoMode)
         {
             EnableStereoMode();
         }

@@ -76,7 +76,7 @@ public class UIButtonMap : UIButton
         grow = !grow;
         // grow flips before this check, so a click in stereo mode still inverts the toggle state
         // without animating.
-        if (SceneController.stereoMode == false)
+        if (!SceneController.stereoMode)
         {
             if (grow)
             {
@@ -85,7 +85,7 @@ public class UIButtonMap : UIButton
 
                 
                 // Never true here because the outer branch already requires non-stereo mode.
-                if (SceneController.stereoMode == true)
+                if (SceneController.stereoMode)
                     targetSize = maxSize * 0.85f;
 
                 // Trigger pause
@@ -129,13 +129,13 @@ public class UIButtonMap : UIButton
     /// </summary>
     public override void TriggerOnEnterEvent()
     {
-        if (SceneController.stereoMode == true)
+        if (SceneController.stereoMode)
         {
 
             // Set target size
             targetSize = maxSize;
 
-            if (SceneController.stereoMode == true)
+            if (SceneController.stereoMode)
                 targetSize = maxSize * 0.85f;
 
             // Started without the animating flag, so quick enter/exit pairs can run several
@@ -155,7 +155,7 @@ public class UIButtonMap : UIButton
 
     public override void TriggerOnExitEvent()
     {
-        if (SceneController.stereoMode == true)
+        if (SceneController.stereoMode)
         {
             // Reset target size
             targetSize = baseSize;

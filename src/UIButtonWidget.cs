@@ -143,7 +143,6 @@ public class UIButtonWidget : MonoBehaviour {
     
     public override string ToString ()
     {
-        string str = base.ToString() + "\n";
-        return str;
+        return base.ToString() + "\n";
     }    
 }

@@ -77,7 +77,6 @@ public class UICallout : MonoBehaviour {
     }
 
     public override string ToString() {
-        string s = base.ToString() + "\n";
-        return s;
+        return base.ToString() + "\n";
     }
 }

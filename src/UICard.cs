@@ -140,7 +140,6 @@ public class UICard : MonoBehaviour {
     
     public override string ToString ()
     {
-        string str = base.ToString() + "\n";
-        return str;
+        return base.ToString() + "\n";
     }    
 }

@@ -283,9 +283,7 @@ public class UIController : Singleton<UIController> {
 		for (int index = 0; index < content.transform.childCount; ++index) {
 
 			GameObject go = content.transform.GetChild(index).gameObject;
-			string name = go.name;
-
-			if (name != screen) {
+			if (go.name != screen) {
 				go.SetActive(false);
 			} else {
 				go.SetActive(true);
@@ -1066,7 +1064,7 @@ public class UIController : Singleton<UIController> {
 		AnalyticsController.SetUserProperty ("show_review", data.showReview.ToString ());
 		AnalyticsController.SetUserProperty ("play_count", data.playCount.ToString ());
 		PushNotificationsController.SendTag ("user_type", string.Empty);
-		PushNotificationsController.SendTag ("user_mode", vrMode == false ? "fullscreen" : "vr");
+		PushNotificationsController.SendTag ("user_mode", !vrMode ? "fullscreen" : "vr");
 		PushNotificationsController.SendTag ("user_language", language);
 		PushNotificationsController.SendTag ("tutorial_status", showTutorial.ToString ());
 		// Only tagged free here; premium and full are set in SyncProducts.

@@ -160,7 +160,7 @@ public class UIHint : MonoBehaviour
 
     IEnumerator WaitAndShowHint()
     {
-        yield return new WaitUntil(() => isActive == false);
+        yield return new WaitUntil(() => !isActive);
         LoadHint();
         StartCoroutine(ShowHint());
     }

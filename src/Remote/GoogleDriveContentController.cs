@@ -267,9 +267,7 @@ namespace Remote {
 
         public static string LoadFile(string path)
         {
-            string textAsset = File.ReadAllText(path);
-
-            return textAsset;
+            return File.ReadAllText(path);
         }
     }
 }

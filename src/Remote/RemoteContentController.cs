@@ -250,8 +250,7 @@ namespace Remote
 
 		public static string LoadFile( string path )
 		{
-			string fileContent = File.ReadAllText( path );
-			return fileContent;
+			return File.ReadAllText( path );
 		}
 	}
 }
