@@ -21,7 +21,6 @@ public class AnalyticsController : Singleton<AnalyticsController> {
 	void Awake () {
 		if (GameObject.Find("GAv4") != null) {
 
-			GameObject AnalyticsTray = GameObject.Find("GAv4").gameObject;
 			GATracker = GameObject.Find("GAv4").GetComponent<GoogleAnalyticsV4>();
 			trackingGoogleAnalytics = true;
 		} else { Debug.Log("AnalyticsController not logging");			
